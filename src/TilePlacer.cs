@@ -56,9 +56,9 @@ public class TilePlacer : MonoBehaviour
 
     void OnMouseDown()
     {
-        // Input is ignored outside the PLAY state, so no touch, drag or rotation starts while
+        // Input is ignored outside the USER state, so no touch, drag or rotation starts while
         // other states are active.
-        if (gameController.state == GameController.GameState.PLAY)
+        if (gameController.state == GameController.STATE.USER)
         {
             touchDownPosition = GetWorldTouchPosition();
             // Z is zeroed so the offset and the drag threshold work in the board plane only.
@@ -90,7 +90,7 @@ public class TilePlacer : MonoBehaviour
 
     void OnMouseUp()
     {
-        if (gameController.state == GameController.GameState.PLAY)
+        if (gameController.state == GameController.STATE.USER)
         {
             // A drag takes priority over a tap, so a moved piece drops without rotating.
             if (dragging)
@@ -102,7 +102,7 @@ public class TilePlacer : MonoBehaviour
                 PlayRotate();
                 Rotate(false);
             }
-            // Both flags are cleared on every release in PLAY so the next press starts fresh.
+            // Both flags are cleared on every release in USER so the next press starts fresh.
             dragging = false;
             touched = false;
             smoothTransition.SetScale(REST_SCALE, false);
@@ -111,7 +111,7 @@ public class TilePlacer : MonoBehaviour
 
     void OnMouseDrag()
     {
-        if (gameController.state == GameController.GameState.PLAY)
+        if (gameController.state == GameController.STATE.USER)
         {
             touchPosition = GetWorldTouchPosition();
 
