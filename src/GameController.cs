@@ -194,8 +194,8 @@ public class GameController : MonoBehaviour
             if (loseTransitionCounter > loseTransitionTime)
             {
                 UIController.Lose();
-                // The lose screen's elements appear after 5 s. The high score is checked a second
-                // later and only outside the tutorial.
+                // The lose screen's elements appear after 5 s. A better score is shown as the new
+                // best a second later, and only outside the tutorial.
                 StartCoroutine(EnableLoseElements(5));
                 if (tutorialController == null)
                 {
@@ -225,14 +225,12 @@ public class GameController : MonoBehaviour
     IEnumerator CheckHighScore(float waitTime)
     {
         yield return new WaitForSeconds(waitTime);
-        // Every final score is submitted; the stored best is overwritten only when beaten.
-        SocialController.SubmitScore(score);
+        // Lose has already submitted the score and stored a better best; this only shows it.
         if (score > highScore)
         {
             highScore = score;
             UIController.SetHighScore(highScore, true);
             PlayWin();
-            PlayerPrefs.SetInt("high", highScore);
         }
     }
     
@@ -362,12 +360,12 @@ public class GameController : MonoBehaviour
         if (tutorialController == null)
         {
             // A loaded board may already hold completed paths, so completion is checked at once
-            // and they play out.
+            // and they play out; the lose check then waits for them, as it does after a drop.
             if (GameLoader.HasSavedGame() && GameLoader.TryLoadGame(this, spp))
             {
                 UIController.SetScore(score);
-                CheckLoseCondition();
                 CheckTileCompletion();
+                CheckLoseCondition();
             }
             else
             {
@@ -390,7 +388,7 @@ public class GameController : MonoBehaviour
     /// </summary>
     public Ball GetBall(int x, int y)
     {
-        if (x >= -1 && y >= -1 && x <= boardSize + 1 && y <= boardSize + 1)
+        if (x >= -1 && y >= -1 && x <= boardSize && y <= boardSize)
         {
             return balls[x + 1, y + 1];
         }
@@ -801,7 +799,8 @@ public class GameController : MonoBehaviour
             }
             if (tutorialController != null)
             {
-                if (!tutorialController.IsValidPlacement(placeX1, placeY1, tilePlacer.transform.rotation.eulerAngles.z))
+                // The turn the piece is heading for: its picture may still be turning.
+                if (!tutorialController.IsValidPlacement(placeX1, placeY1, Quaternion.Euler(0, 0, tilePlacer.smoothTransition.GetRotation()).eulerAngles.z))
                 {
                     tileBackgrounds[new Vector2(placeX1, placeY1)].Deluminate();
                     tileBackgrounds[new Vector2(placeX2, placeY2)].Deluminate();
@@ -935,6 +934,13 @@ public class GameController : MonoBehaviour
         if (tutorialController == null)
         {
             GameLoader.ClearSavedGame(spp);
+            // Every final score is submitted, and the stored best overwritten when beaten, at once,
+            // since the player may leave before CheckHighScore runs.
+            SocialController.SubmitScore(score);
+            if (score > highScore)
+            {
+                PlayerPrefs.SetInt("high", score);
+            }
         }
         state = STATE.LOSE_TRANSITION;
     }
@@ -1137,6 +1143,15 @@ public class GameController : MonoBehaviour
     public void ShowHighScores()
     {
         SocialController.ShowHighScores();
+    }
+
+    /// <summary>
+    /// The score with the addition that SCORING has yet to add; the pass's tracks have already left
+    /// the board, so a save keeps the addition here.
+    /// </summary>
+    public int ScoreWithPendingAddition()
+    {
+        return state == STATE.SCORING ? score + scoreAddition * (scoreMultiplier > 1 ? scoreMultiplier : 1) : score;
     }
 
     public void IncrementScoreMultiplier()

@@ -3,9 +3,10 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// Saves the game under "savedGame" and rebuilds it. The save is a line for the score, then
-/// "tile x y kind turn" for each tile on the board and "piece x y turns kind turn [kind turn]" for
-/// each piece in the hand: its slot, its quarter turns, and its tiles as tile1 and tile2 are now.
+/// Saves the game under "savedGame" and rebuilds it. The save is a line for the score (with any
+/// addition that a scoring pass has yet to add), then "tile x y kind turn" for each tile on the board
+/// and "piece x y turns kind turn [kind turn]" for each piece in the hand: its slot, its quarter
+/// turns, and its tiles as tile1 and tile2 are now.
 /// </summary>
 public static class GameLoader
 {
@@ -26,7 +27,7 @@ public static class GameLoader
         {
             return false;
         }
-        List<string> lines = new List<string> { game.score.ToString() };
+        List<string> lines = new List<string> { game.ScoreWithPendingAddition().ToString() };
         for (int x = 0; x < game.board.GetLength(0); x++)
         {
             for (int y = 0; y < game.board.GetLength(1); y++)

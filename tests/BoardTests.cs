@@ -89,6 +89,8 @@ public class BoardTests : GameTest {
         // Four tiles: ceil(1.5^3).
         Assert.Equal(4, game.score);
         Assert.Equal(new Vector3(-1, 1, 0.85f), ball.transform.position);
+        // One past the ring of balls is off it.
+        Assert.Null(game.GetBall(game.boardSize + 1, 1));
     }
 
     [Fact]

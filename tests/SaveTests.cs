@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -45,6 +46,33 @@ public class SaveTests : GameTest {
         foreach (Tile tile in game.board) {
             Assert.Null(tile);
         }
+    }
+
+    [Fact]
+    public void AFullBoardSavedWhileItsBallRolledPlaysOutAndGoesOn() {
+        List<string> save = new List<string> { "0", "tile 3 1 -1 3", "piece 1.9 -4.1 0 3 0 3 0" };
+        for (int x = 0; x < 4; x++) {
+            for (int y = 0; y < 4; y++) {
+                if (x < 3 || y != 1) {
+                    save.Add("tile " + x + " " + y + " 3 0");
+                }
+            }
+        }
+        GameController game = Load("Game", save.ToArray());
+        RunUntil(() => game.state == GameController.STATE.USER);
+        Assert.Equal(4, game.score);
+        Assert.True(UIController.instance.menuButton.activeInHierarchy);
+        Assert.True(AdController.instance.bannerView.Visible);
+        Assert.True(GameLoader.HasSavedGame());
+    }
+
+    [Fact]
+    public void APauseInTheScoringPauseKeepsThePassesPoints() {
+        GameController game = Load("Game", "0", "tile 0 1 3 0", "tile 0 2 3 0", "tile 2 1 -1 3", "tile 2 2 -1 3", "piece 1.9 -4.1 1 3 2 3 2");
+        Player.Drag(1, 1, 1.5f);
+        RunUntil(() => game.state == GameController.STATE.SCORING);
+        Host.Pause(true);
+        Assert.Equal(16, Load("Game").score);
     }
 
     [Fact]

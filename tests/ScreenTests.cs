@@ -19,18 +19,19 @@ public class ScreenTests : GameTest {
         Assert.False(UIController.instance.menuButton.activeInHierarchy);
         Assert.False(AdController.instance.bannerView.Visible);
         Assert.False(GameLoader.HasSavedGame());
+        // Stored and submitted at once, since the player may leave before it is shown.
+        Assert.Equal(50, PlayerPrefs.GetInt("high"));
+        game.ShowHighScores();
+        Assert.Matches(@"\d\. 50\b", output.ToString());
 
         Player.Wait(4.6f);
         Assert.True(UIController.instance.loseElements.activeInHierarchy);
-        Assert.Equal(30, PlayerPrefs.GetInt("high"));
+        Assert.Equal("30", UIController.instance.highScoreText.text);
         Player.Wait(1);
         Assert.Equal(50, PlayerPrefs.GetInt("high"));
         Assert.Equal("50", UIController.instance.highScoreText.text);
         Assert.True(UIController.instance.newHighScoreBadge.activeInHierarchy);
         Assert.Contains("♪ win", output.ToString());
-
-        game.ShowHighScores();
-        Assert.Matches(@"\d\. 50\b", output.ToString());
     }
 
     [Fact]

@@ -57,6 +57,22 @@ public class StartTests : GameTest {
     }
 
     [Fact]
+    public void TheTutorialJudgesAPieceByTheTurnItEndsAtNotOneHalfwayThrough() {
+        GameController game = Load("Tutorial");
+        Player.Drag(1, 2, 1.5f);
+        Player.Settle();
+        // Step 1 wants two turns: after one, dragged on while the piece still turns, it is refused.
+        Host.MoveMouse(Camera.main.WorldToScreenPoint(Player.Hand()[0].transform.position));
+        Host.PressMouse();
+        Host.Frame();
+        Host.ReleaseMouse();
+        Host.Frame();
+        Player.Drag(1, 1, 1.5f);
+        Player.Settle();
+        Assert.Null(game.board[1, 1]);
+    }
+
+    [Fact]
     public void WithAdsDisabledThereIsNoBannerNorItsInsetAndHomeHidesIt() {
         PlayerPrefs.SetInt("adsDisabled", 1);
         GameController game = Load("Game");
