@@ -273,7 +273,7 @@ public class GameController : MonoBehaviour
             {
                 // Depth values: backgrounds at z 1.5, borders and placed tiles at 1, balls at
                 // 0.85.
-                tileBackgrounds[new Vector2(i, j)] = (TileBackground)Instantiate(prefab_tile_background, new Vector3(i, j, 1.5f), Quaternion.identity);
+                tileBackgrounds[new Vector2(i, j)] = Instantiate(prefab_tile_background, new Vector3(i, j, 1.5f), Quaternion.identity);
                 tileBackgrounds[new Vector2(i, j)].transform.parent = parent_board.transform;
             }
         }
@@ -281,25 +281,25 @@ public class GameController : MonoBehaviour
         GameObject border;
         for (int i = 0; i < board.GetLength(0); i++)
         {
-            border = (GameObject)Instantiate(prefab_border_bottom, new Vector3(i, -1, 1), Quaternion.identity);
+            border = Instantiate(prefab_border_bottom, new Vector3(i, -1, 1), Quaternion.identity);
             border.transform.parent = parent_board.transform;
-            border = (GameObject)Instantiate(prefab_border_top, new Vector3(i, board.GetLength(1), 1), Quaternion.identity);
+            border = Instantiate(prefab_border_top, new Vector3(i, board.GetLength(1), 1), Quaternion.identity);
             border.transform.parent = parent_board.transform;
 
-            SetBall(i, -1, (Ball)Instantiate(prefab_ball, new Vector3(i, -1, 0.85f), Quaternion.identity));
-            SetBall(i, board.GetLength(1), (Ball)Instantiate(prefab_ball, new Vector3(i, board.GetLength(1), 0.85f), Quaternion.identity));
+            SetBall(i, -1, Instantiate(prefab_ball, new Vector3(i, -1, 0.85f), Quaternion.identity));
+            SetBall(i, board.GetLength(1), Instantiate(prefab_ball, new Vector3(i, board.GetLength(1), 0.85f), Quaternion.identity));
             GetBall(i, -1).transform.parent = parent_balls.transform;
             GetBall(i, board.GetLength(1)).transform.parent = parent_balls.transform;
         }
         for (int i = 0; i < board.GetLength(1); i++)
         {
-            border = (GameObject)Instantiate(prefab_border_left, new Vector3(-1, i, 1), Quaternion.identity);
+            border = Instantiate(prefab_border_left, new Vector3(-1, i, 1), Quaternion.identity);
             border.transform.parent = parent_board.transform;
-            border = (GameObject)Instantiate(prefab_border_right, new Vector3(board.GetLength(0), i, 1), Quaternion.identity);
+            border = Instantiate(prefab_border_right, new Vector3(board.GetLength(0), i, 1), Quaternion.identity);
             border.transform.parent = parent_board.transform;
 
-            SetBall(-1, i, (Ball)Instantiate(prefab_ball, new Vector3(-1, i, 0.85f), Quaternion.identity));
-            SetBall(board.GetLength(0), i, (Ball)Instantiate(prefab_ball, new Vector3(board.GetLength(0), i, 0.85f), Quaternion.identity));
+            SetBall(-1, i, Instantiate(prefab_ball, new Vector3(-1, i, 0.85f), Quaternion.identity));
+            SetBall(board.GetLength(0), i, Instantiate(prefab_ball, new Vector3(board.GetLength(0), i, 0.85f), Quaternion.identity));
             GetBall(-1, i).transform.parent = parent_balls.transform;
             GetBall(board.GetLength(0), i).transform.parent = parent_balls.transform;
         }
@@ -307,26 +307,26 @@ public class GameController : MonoBehaviour
         // slab is centred at (1.5, -7) and is 28 wide. The integer division makes the centre
         // truncate for odd sizes.
         float genericBorderThickness = 11;
-        border = (GameObject)Instantiate(prefab_border_generic, new Vector3((board.GetLength(0) / 2) - 0.5f, -(genericBorderThickness / 2) - 1.5f, 1), Quaternion.identity);
+        border = Instantiate(prefab_border_generic, new Vector3((board.GetLength(0) / 2) - 0.5f, -(genericBorderThickness / 2) - 1.5f, 1), Quaternion.identity);
         border.transform.localScale = new Vector3(board.GetLength(0) + 2 + genericBorderThickness * 2, genericBorderThickness, 1);
         border.transform.parent = parent_board.transform;
-        border = (GameObject)Instantiate(prefab_border_generic, new Vector3(board.GetLength(0) + 0.5f + (genericBorderThickness / 2), (board.GetLength(1) / 2) - 0.5f, 1), Quaternion.identity);
+        border = Instantiate(prefab_border_generic, new Vector3(board.GetLength(0) + 0.5f + (genericBorderThickness / 2), (board.GetLength(1) / 2) - 0.5f, 1), Quaternion.identity);
         border.transform.localScale = new Vector3(genericBorderThickness, board.GetLength(1) + 2, 1);
         border.transform.parent = parent_board.transform;
-        border = (GameObject)Instantiate(prefab_border_generic, new Vector3(-1.5f - (genericBorderThickness / 2), (board.GetLength(1) / 2) - 0.5f, 1), Quaternion.identity);
+        border = Instantiate(prefab_border_generic, new Vector3(-1.5f - (genericBorderThickness / 2), (board.GetLength(1) / 2) - 0.5f, 1), Quaternion.identity);
         border.transform.localScale = new Vector3(genericBorderThickness, board.GetLength(1) + 2, 1);
         border.transform.parent = parent_board.transform;
-        border = (GameObject)Instantiate(prefab_border_generic, new Vector3((board.GetLength(0) / 2) - 0.5f, board.GetLength(1) + 0.5f + (genericBorderThickness / 2), 1), Quaternion.identity);
+        border = Instantiate(prefab_border_generic, new Vector3((board.GetLength(0) / 2) - 0.5f, board.GetLength(1) + 0.5f + (genericBorderThickness / 2), 1), Quaternion.identity);
         border.transform.localScale = new Vector3(board.GetLength(0) + 2 + genericBorderThickness * 2, genericBorderThickness, 1);
         border.transform.parent = parent_board.transform;
 
-        border = (GameObject)Instantiate(prefab_border_bl, new Vector3(-1, -1, 1), Quaternion.identity);
+        border = Instantiate(prefab_border_bl, new Vector3(-1, -1, 1), Quaternion.identity);
         border.transform.parent = parent_board.transform;
-        border = (GameObject)Instantiate(prefab_border_tl, new Vector3(-1, board.GetLength(1), 1), Quaternion.identity);
+        border = Instantiate(prefab_border_tl, new Vector3(-1, board.GetLength(1), 1), Quaternion.identity);
         border.transform.parent = parent_board.transform;
-        border = (GameObject)Instantiate(prefab_border_br, new Vector3(board.GetLength(0), -1, 1), Quaternion.identity);
+        border = Instantiate(prefab_border_br, new Vector3(board.GetLength(0), -1, 1), Quaternion.identity);
         border.transform.parent = parent_board.transform;
-        border = (GameObject)Instantiate(prefab_border_tr, new Vector3(board.GetLength(0), board.GetLength(1), 1), Quaternion.identity);
+        border = Instantiate(prefab_border_tr, new Vector3(board.GetLength(0), board.GetLength(1), 1), Quaternion.identity);
         border.transform.parent = parent_board.transform;
 
         TileConnectorNode tileConnectorNode;
@@ -336,7 +336,7 @@ public class GameController : MonoBehaviour
         {
             for (int j = 0; j < board.GetLength(1); j++)
             {
-                tileConnectorNode = (TileConnectorNode)Instantiate(prefab_tileConnectorNode, new Vector3(i + 0.5f, j, 0), Quaternion.identity);
+                tileConnectorNode = Instantiate(prefab_tileConnectorNode, new Vector3(i + 0.5f, j, 0), Quaternion.identity);
                 tileConnectorNode.tile1 = tileBackgrounds[new Vector2(i, j)];
                 tileConnectorNode.tile2 = tileBackgrounds[new Vector2(i + 1, j)];
                 tileConnectorNodes_wide.Add(tileConnectorNode);
@@ -347,7 +347,7 @@ public class GameController : MonoBehaviour
         {
             for (int j = 0; j < board.GetLength(1) - 1; j++)
             {
-                tileConnectorNode = (TileConnectorNode)Instantiate(prefab_tileConnectorNode, new Vector3(i, j + 0.5f, 0), Quaternion.identity);
+                tileConnectorNode = Instantiate(prefab_tileConnectorNode, new Vector3(i, j + 0.5f, 0), Quaternion.identity);
                 tileConnectorNode.tile1 = tileBackgrounds[new Vector2(i, j)];
                 tileConnectorNode.tile2 = tileBackgrounds[new Vector2(i, j + 1)];
                 tileConnectorNodes_tall.Add(tileConnectorNode);
@@ -691,7 +691,7 @@ public class GameController : MonoBehaviour
             }
         }
 
-        TilePlacer_Double tilePlacer = (TilePlacer_Double)Instantiate(prefab_tilePlacer_double, spawnPosition, Quaternion.identity);
+        TilePlacer_Double tilePlacer = Instantiate(prefab_tilePlacer_double, spawnPosition, Quaternion.identity);
         tilePlacer.tile1 = tile1;
         tilePlacer.tile2 = tile2;
         tile1.transform.parent = tilePlacer.transform;
@@ -729,7 +729,7 @@ public class GameController : MonoBehaviour
             tile1.RotateInitial();
         }
 
-        TilePlacer_Single tilePlacer = (TilePlacer_Single)Instantiate(prefab_tilePlacer_single, spawnPosition, Quaternion.identity);
+        TilePlacer_Single tilePlacer = Instantiate(prefab_tilePlacer_single, spawnPosition, Quaternion.identity);
         tilePlacer.tile1 = tile1;
         tile1.transform.parent = tilePlacer.transform;
         tile1.transform.localPosition = new Vector3(0, 0, 0);
@@ -825,7 +825,7 @@ public class GameController : MonoBehaviour
             CheckTileCompletion();
 
             // The hand position is read before Destroy so the new placer spawns in the same slot.
-            Vector2 initialPosition = (Vector2)tilePlacer.initialPosition;
+            Vector2 initialPosition = tilePlacer.initialPosition;
             Destroy(tilePlacer.gameObject);
 
             // In the tutorial there is no new placer; the tutorial controller supplies the pieces.
@@ -865,7 +865,7 @@ public class GameController : MonoBehaviour
 
             CheckTileCompletion();
 
-            Vector2 initialPosition = (Vector2)tilePlacer.initialPosition;
+            Vector2 initialPosition = tilePlacer.initialPosition;
             Destroy(tilePlacer.gameObject);
 
             SpawnRandomTilePlacer(numberOfStartTiles <= 0, initialPosition.x, initialPosition.y);

@@ -71,10 +71,10 @@ public class TutorialController : MonoBehaviour
 
                 // Board tiles are created at z = 1 at their integer cell coordinates, so the
                 // rounded x and y below are the board indices.
-                Tile tutorial_0_tile_0 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(0, 1, 1), Quaternion.identity);
-                Tile tutorial_0_tile_1 = (Tile)Instantiate(gameController.prefab_tiles[2], new Vector3(1, 1, 1), Quaternion.identity);
-                Tile tutorial_0_tile_2 = (Tile)Instantiate(gameController.prefab_tile_start, new Vector3(3, 2, 1), Quaternion.identity);
-                Tile tutorial_0_tile_3 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(3, 3, 1), Quaternion.identity);
+                Tile tutorial_0_tile_0 = Instantiate(gameController.prefab_tiles[3], new Vector3(0, 1, 1), Quaternion.identity);
+                Tile tutorial_0_tile_1 = Instantiate(gameController.prefab_tiles[2], new Vector3(1, 1, 1), Quaternion.identity);
+                Tile tutorial_0_tile_2 = Instantiate(gameController.prefab_tile_start, new Vector3(3, 2, 1), Quaternion.identity);
+                Tile tutorial_0_tile_3 = Instantiate(gameController.prefab_tiles[3], new Vector3(3, 3, 1), Quaternion.identity);
 
                 // Pre-rotations happen before the board entries are written, so the board holds
                 // tiles already facing their final way.
@@ -97,10 +97,10 @@ public class TutorialController : MonoBehaviour
                 break;
             case 1:
 
-                Tile tutorial_1_tile_0 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(0, 3, 1), Quaternion.identity);
-                Tile tutorial_1_tile_1 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(1, 3, 1), Quaternion.identity);
-                Tile tutorial_1_tile_2 = (Tile)Instantiate(gameController.prefab_tiles[1], new Vector3(2, 3, 1), Quaternion.identity);
-                Tile tutorial_1_tile_3 = (Tile)Instantiate(gameController.prefab_tiles[2], new Vector3(2, 2, 1), Quaternion.identity);
+                Tile tutorial_1_tile_0 = Instantiate(gameController.prefab_tiles[3], new Vector3(0, 3, 1), Quaternion.identity);
+                Tile tutorial_1_tile_1 = Instantiate(gameController.prefab_tiles[3], new Vector3(1, 3, 1), Quaternion.identity);
+                Tile tutorial_1_tile_2 = Instantiate(gameController.prefab_tiles[1], new Vector3(2, 3, 1), Quaternion.identity);
+                Tile tutorial_1_tile_3 = Instantiate(gameController.prefab_tiles[2], new Vector3(2, 2, 1), Quaternion.identity);
 
                 Rotate(tutorial_1_tile_3, 1);
 
@@ -121,18 +121,18 @@ public class TutorialController : MonoBehaviour
                 break;
             case 2:
 
-                Tile tutorial_2_tile_0 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(0, 0, 1), Quaternion.identity);
-                Tile tutorial_2_tile_1 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(1, 0, 1), Quaternion.identity);
-                Tile tutorial_2_tile_2 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(2, 0, 1), Quaternion.identity);
-                Tile tutorial_2_tile_3 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(0, 1, 1), Quaternion.identity);
-                Tile tutorial_2_tile_4 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(1, 1, 1), Quaternion.identity);
-                Tile tutorial_2_tile_5 = (Tile)Instantiate(gameController.prefab_tiles[2], new Vector3(0, 2, 1), Quaternion.identity);
-                Tile tutorial_2_tile_6 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(1, 2, 1), Quaternion.identity);
-                Tile tutorial_2_tile_7 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(2, 2, 1), Quaternion.identity);
-                Tile tutorial_2_tile_8 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(0, 3, 1), Quaternion.identity);
-                Tile tutorial_2_tile_9 = (Tile)Instantiate(gameController.prefab_tiles[1], new Vector3(1, 3, 1), Quaternion.identity);
-                Tile tutorial_2_tile_10 = (Tile)Instantiate(gameController.prefab_tile_start, new Vector3(2, 3, 1), Quaternion.identity);
-                Tile tutorial_2_tile_11 = (Tile)Instantiate(gameController.prefab_tile_start, new Vector3(3, 2, 1), Quaternion.identity);
+                Tile tutorial_2_tile_0 = Instantiate(gameController.prefab_tiles[0], new Vector3(0, 0, 1), Quaternion.identity);
+                Tile tutorial_2_tile_1 = Instantiate(gameController.prefab_tiles[3], new Vector3(1, 0, 1), Quaternion.identity);
+                Tile tutorial_2_tile_2 = Instantiate(gameController.prefab_tiles[0], new Vector3(2, 0, 1), Quaternion.identity);
+                Tile tutorial_2_tile_3 = Instantiate(gameController.prefab_tiles[0], new Vector3(0, 1, 1), Quaternion.identity);
+                Tile tutorial_2_tile_4 = Instantiate(gameController.prefab_tiles[3], new Vector3(1, 1, 1), Quaternion.identity);
+                Tile tutorial_2_tile_5 = Instantiate(gameController.prefab_tiles[2], new Vector3(0, 2, 1), Quaternion.identity);
+                Tile tutorial_2_tile_6 = Instantiate(gameController.prefab_tiles[0], new Vector3(1, 2, 1), Quaternion.identity);
+                Tile tutorial_2_tile_7 = Instantiate(gameController.prefab_tiles[3], new Vector3(2, 2, 1), Quaternion.identity);
+                Tile tutorial_2_tile_8 = Instantiate(gameController.prefab_tiles[0], new Vector3(0, 3, 1), Quaternion.identity);
+                Tile tutorial_2_tile_9 = Instantiate(gameController.prefab_tiles[1], new Vector3(1, 3, 1), Quaternion.identity);
+                Tile tutorial_2_tile_10 = Instantiate(gameController.prefab_tile_start, new Vector3(2, 3, 1), Quaternion.identity);
+                Tile tutorial_2_tile_11 = Instantiate(gameController.prefab_tile_start, new Vector3(3, 2, 1), Quaternion.identity);
 
                 Rotate(tutorial_2_tile_0, 3);
                 Rotate(tutorial_2_tile_1, 0);
@@ -169,19 +169,19 @@ public class TutorialController : MonoBehaviour
                 tutorial_2_tilePlacer.Rotate(true);
                 break;
             case 3:
-                Tile tutorial_3_tile_0 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(0, 0, 1), Quaternion.identity);
-                Tile tutorial_3_tile_1 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(1, 0, 1), Quaternion.identity);
-                Tile tutorial_3_tile_2 = (Tile)Instantiate(gameController.prefab_tiles[2], new Vector3(2, 0, 1), Quaternion.identity);
-                Tile tutorial_3_tile_3 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(3, 0, 1), Quaternion.identity);
-                Tile tutorial_3_tile_4 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(0, 1, 1), Quaternion.identity);
-                Tile tutorial_3_tile_5 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(2, 1, 1), Quaternion.identity);
-                Tile tutorial_3_tile_6 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(3, 1, 1), Quaternion.identity);
-                Tile tutorial_3_tile_7 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(0, 2, 1), Quaternion.identity);
-                Tile tutorial_3_tile_8 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(2, 2, 1), Quaternion.identity);
-                Tile tutorial_3_tile_9 = (Tile)Instantiate(gameController.prefab_tiles[1], new Vector3(3, 2, 1), Quaternion.identity);
-                Tile tutorial_3_tile_10 = (Tile)Instantiate(gameController.prefab_tiles[3], new Vector3(0, 3, 1), Quaternion.identity);
-                Tile tutorial_3_tile_11 = (Tile)Instantiate(gameController.prefab_tiles[1], new Vector3(1, 3, 1), Quaternion.identity);
-                Tile tutorial_3_tile_12 = (Tile)Instantiate(gameController.prefab_tiles[0], new Vector3(2, 3, 1), Quaternion.identity);
+                Tile tutorial_3_tile_0 = Instantiate(gameController.prefab_tiles[0], new Vector3(0, 0, 1), Quaternion.identity);
+                Tile tutorial_3_tile_1 = Instantiate(gameController.prefab_tiles[3], new Vector3(1, 0, 1), Quaternion.identity);
+                Tile tutorial_3_tile_2 = Instantiate(gameController.prefab_tiles[2], new Vector3(2, 0, 1), Quaternion.identity);
+                Tile tutorial_3_tile_3 = Instantiate(gameController.prefab_tiles[0], new Vector3(3, 0, 1), Quaternion.identity);
+                Tile tutorial_3_tile_4 = Instantiate(gameController.prefab_tiles[3], new Vector3(0, 1, 1), Quaternion.identity);
+                Tile tutorial_3_tile_5 = Instantiate(gameController.prefab_tiles[0], new Vector3(2, 1, 1), Quaternion.identity);
+                Tile tutorial_3_tile_6 = Instantiate(gameController.prefab_tiles[3], new Vector3(3, 1, 1), Quaternion.identity);
+                Tile tutorial_3_tile_7 = Instantiate(gameController.prefab_tiles[0], new Vector3(0, 2, 1), Quaternion.identity);
+                Tile tutorial_3_tile_8 = Instantiate(gameController.prefab_tiles[3], new Vector3(2, 2, 1), Quaternion.identity);
+                Tile tutorial_3_tile_9 = Instantiate(gameController.prefab_tiles[1], new Vector3(3, 2, 1), Quaternion.identity);
+                Tile tutorial_3_tile_10 = Instantiate(gameController.prefab_tiles[3], new Vector3(0, 3, 1), Quaternion.identity);
+                Tile tutorial_3_tile_11 = Instantiate(gameController.prefab_tiles[1], new Vector3(1, 3, 1), Quaternion.identity);
+                Tile tutorial_3_tile_12 = Instantiate(gameController.prefab_tiles[0], new Vector3(2, 3, 1), Quaternion.identity);
 
                 Rotate(tutorial_3_tile_5, 3);
 
@@ -297,7 +297,7 @@ public class TutorialController : MonoBehaviour
         Tile tile1 = null;
         Tile tile2 = null;
 
-        tile1 = (Tile)Instantiate(gameController.prefab_tiles[0]);
+        tile1 = Instantiate(gameController.prefab_tiles[0]);
 
         int numRotations1 = 1;
         // This loop uses <= so tile1 gets numRotations1 + 1 turns, here two; tile2's loop uses <
@@ -305,13 +305,13 @@ public class TutorialController : MonoBehaviour
         for (int i = 0; i <= numRotations1; i++)
             tile1.RotateInitial();
 
-        tile2 = (Tile)Instantiate(gameController.prefab_tiles[0]);
+        tile2 = Instantiate(gameController.prefab_tiles[0]);
 
         int numRotations2 = 0;
         for (int i = 0; i < numRotations2; i++)
             tile2.RotateInitial();
 
-        TilePlacer_Double placer = (TilePlacer_Double)Instantiate(gameController.prefab_tilePlacer_double, position, Quaternion.identity);
+        TilePlacer_Double placer = Instantiate(gameController.prefab_tilePlacer_double, position, Quaternion.identity);
         placer.tile1 = tile1;
         placer.tile2 = tile2;
         tile1.transform.parent = placer.transform;
@@ -345,20 +345,20 @@ public class TutorialController : MonoBehaviour
         Tile tile1 = null;
         Tile tile2 = null;
 
-        tile1 = (Tile)Instantiate(gameController.prefab_tile_start);
+        tile1 = Instantiate(gameController.prefab_tile_start);
 
         int numRotations1 = 0;
         // With numRotations1 at 0, the <= loop still turns tile1 once.
         for (int i = 0; i <= numRotations1; i++)
             tile1.RotateInitial();
 
-        tile2 = (Tile)Instantiate(gameController.prefab_tiles[0]);
+        tile2 = Instantiate(gameController.prefab_tiles[0]);
 
         int numRotations2 = 1;
         for (int i = 0; i < numRotations2; i++)
             tile2.RotateInitial();
 
-        TilePlacer_Double placer = (TilePlacer_Double)Instantiate(gameController.prefab_tilePlacer_double, position, Quaternion.identity);
+        TilePlacer_Double placer = Instantiate(gameController.prefab_tilePlacer_double, position, Quaternion.identity);
         placer.tile1 = tile1;
         placer.tile2 = tile2;
         tile1.transform.parent = placer.transform;
@@ -386,19 +386,19 @@ public class TutorialController : MonoBehaviour
         Tile tile1 = null;
         Tile tile2 = null;
 
-        tile1 = (Tile)Instantiate(gameController.prefab_tiles[2]);
+        tile1 = Instantiate(gameController.prefab_tiles[2]);
 
         int numRotations1 = 0;
         for (int i = 0; i <= numRotations1; i++)
             tile1.RotateInitial();
 
-        tile2 = (Tile)Instantiate(gameController.prefab_tiles[0]);
+        tile2 = Instantiate(gameController.prefab_tiles[0]);
 
         int numRotations2 = 1;
         for (int i = 0; i < numRotations2; i++)
             tile2.RotateInitial();
 
-        TilePlacer_Double placer = (TilePlacer_Double)Instantiate(gameController.prefab_tilePlacer_double, position, Quaternion.identity);
+        TilePlacer_Double placer = Instantiate(gameController.prefab_tilePlacer_double, position, Quaternion.identity);
         placer.tile1 = tile1;
         placer.tile2 = tile2;
         tile1.transform.parent = placer.transform;
@@ -426,19 +426,19 @@ public class TutorialController : MonoBehaviour
         Tile tile1 = null;
         Tile tile2 = null;
 
-        tile1 = (Tile)Instantiate(gameController.prefab_tile_start);
+        tile1 = Instantiate(gameController.prefab_tile_start);
 
         int numRotations1 = 1;
         for (int i = 0; i <= numRotations1; i++)
             tile1.RotateInitial();
 
-        tile2 = (Tile)Instantiate(gameController.prefab_tiles[3]);
+        tile2 = Instantiate(gameController.prefab_tiles[3]);
 
         int numRotations2 = 1;
         for (int i = 0; i < numRotations2; i++)
             tile2.RotateInitial();
 
-        TilePlacer_Double placer = (TilePlacer_Double)Instantiate(gameController.prefab_tilePlacer_double, position, Quaternion.identity);
+        TilePlacer_Double placer = Instantiate(gameController.prefab_tilePlacer_double, position, Quaternion.identity);
         placer.tile1 = tile1;
         placer.tile2 = tile2;
         tile1.transform.parent = placer.transform;
