@@ -7,8 +7,8 @@ public class Ball : MonoBehaviour {
     public GameController gameController;
 
     private float maxDistance = 10;
-    private float s1 = 0.075f;
-    private float s2 = 0.02f;
+    private float speedAtMaxDistance = 0.075f;
+    private float speedAtHole = 0.02f;
 
     private Vector3 initialPosition;
 
@@ -66,7 +66,7 @@ public class Ball : MonoBehaviour {
         if (state == STATE.ROLL) {
             float d = totalDistanceToHole - distanceTraveled;
 
-            float a = ((s1 - s2) / maxDistance) * d + s2;
+            float a = ((speedAtMaxDistance - speedAtHole) / maxDistance) * d + speedAtHole;
             a *= dt;
 
             if (a > 0.06f) {

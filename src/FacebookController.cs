@@ -38,12 +38,12 @@ public class FacebookController : MonoBehaviour {
     }
 
     public void Share() {
-        string get_word = "An exciting new puzzle game that bribes it's users with ad removal for Facebook shares!";
+        string description = "An exciting new puzzle game that bribes it's users with ad removal for Facebook shares!";
 
         FB.ShareLink(
             new System.Uri("http://studio.example/putthole"),
             "Putthole",
-            get_word,
+            description,
             null,
             ShareCallback
         );

@@ -413,10 +413,10 @@ public class GameController : MonoBehaviour
     /// </summary>
     public List<Vector3> GetWaypoints(int x, int y, Path.DIRECTION direction)
     {
-        List<Vector3> reverseWaypointsReverse = new List<Vector3>();
-        BuildReverseWaypoints(x, y, direction, reverseWaypointsReverse);
-        reverseWaypointsReverse.Reverse();
-        return reverseWaypointsReverse;
+        List<Vector3> waypoints = new List<Vector3>();
+        BuildReverseWaypoints(x, y, direction, waypoints);
+        waypoints.Reverse();
+        return waypoints;
     }
 
     /// <summary>
